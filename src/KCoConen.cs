@@ -25,7 +25,7 @@ namespace KCoConenBD
         /// <summary>
         /// Re-creates the channel and logs in again using the endpoint values and login data saved
         /// by the last Set_Appserver and ProgramLogin calls. It needs both to have run first. A
-        /// login result of 1 is raised as a COMException, using the error text the server returned.
+        /// login result of 1 is raised as a COMException, using the error text the login returned.
         /// </summary>
         private void InicializaServer()
         {
@@ -37,13 +37,14 @@ namespace KCoConenBD
 
         /// <summary>
         /// Both values are stored so InicializaServer can rebuild the same endpoint after a lost
-        /// connection. Every call to this method replaces the channel, which means any session on
-        /// the old one is gone.
+        /// connection. Every call to this method aborts and replaces the channel, which means any
+        /// session on the old one is gone.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((IClientChannel)com).Abort();
 
             ServiceWrapper<IKCoConenWCF> wrapper = new ServiceWrapper<IKCoConenWCF>(
                 valueA, valueB);
@@ -61,8 +62,8 @@ namespace KCoConenBD
 
         /// <summary>
         /// A faulted WCF channel throws on Close, so it must be aborted instead. Only the current
-        /// channel is released here. Channels replaced by earlier Set_Appserver calls are not
-        /// closed.
+        /// channel is released here. Channels replaced by earlier Set_Appserver calls were already
+        /// aborted there.
         /// </summary>
         public void Dispose()
         {
@@ -279,8 +280,8 @@ namespace KCoConenBD
                 return r;
             }
             catch (FaultException e) { throw new COMException(e.Message); }
-            catch (CommunicationException e) { p_data_out = 0;p_txtError = e.Message; return 0; }
-            catch (TimeoutException e) { p_data_out = 0; p_txtError = e.Message; return 0; }
+            catch (CommunicationException e) { p_data_out = 0;p_txtError = e.Message; return 1; }
+            catch (TimeoutException e) { p_data_out = 0; p_txtError = e.Message; return 1; }
             catch (Exception ex) { throw new COMException(ex.Message); }
         }
 

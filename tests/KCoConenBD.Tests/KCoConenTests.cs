@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -60,6 +62,17 @@ namespace KCoConenBD.Tests
             Assert.Equal(new object[] { "ana" }, (object[])dataOut);
             Assert.Equal(1, kco.ProgramLogin(new object[] { "" }, out dataOut, out error));
             Assert.Equal("El usuario es obligatorio", error);
+            host.Abort();
+            Assert.Equal(1, kco.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.NotEmpty(error);
+        }
+
+        [Fact]
+        public void Set_Appserver_Again_ReleasesThePreviousChannel()
+        {
+            kco.Set_Appserver("127.0.0.1", port.ToString());
+            Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(
+                c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established));
         }
 
         [Fact]
