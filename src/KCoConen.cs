@@ -11,7 +11,7 @@ namespace KCoConenBD
     [ClassInterface(ClassInterfaceType.AutoDual), ComVisible(true), ProgId("KCoConenBD.KCoConen")]
     public partial class KCoConen : IKCoConen, IAppServer, IDisposable
     {
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private IKCoConenWCF com;//esta variable sirve para crear la instancia del servicio.
         object g_data_in, g_data_out;
         string g_Txterror;
@@ -185,11 +185,11 @@ namespace KCoConenBD
             catch (CommunicationException)
             {
                 // Only a lost connection is retried here. A timeout is reported with the
-                // inactivity text in Message.
+                // inactivity text in InactivityMessage.
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, parametros);
             }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + Message); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
 
@@ -205,7 +205,7 @@ namespace KCoConenBD
                 InicializaServer();
                 return com.AS_GetProviderNames();
             }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + Message); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
 
@@ -221,7 +221,7 @@ namespace KCoConenBD
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + Message); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
 
@@ -237,7 +237,7 @@ namespace KCoConenBD
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + Message); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
 
@@ -253,7 +253,7 @@ namespace KCoConenBD
             }
             catch (FaultException e) { throw new COMException(e.Message); }
             catch (CommunicationException e) { throw new COMException(e.Message); }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + Message); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
     }
@@ -303,8 +303,8 @@ namespace KCoConenBD
                 return r;
             }
             catch (FaultException e) { throw new COMException(e.Message); }
-            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + Message); }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + Message); }
+            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + InactivityMessage); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + ex.Message); }
         }
 
@@ -315,8 +315,8 @@ namespace KCoConenBD
                 return com.BuscarFechaServidor();
             }
             catch (FaultException e) { throw new COMException(e.Message); }
-            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
+            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + "  " + ex.Message); }
         }
 
@@ -327,8 +327,8 @@ namespace KCoConenBD
                 com.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException e) { throw new COMException(e.Message); }
-            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
+            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + "  " + ex.Message); }
         }
 
@@ -344,8 +344,8 @@ namespace KCoConenBD
                 pDataOUT = pDatOut;
             }
             catch (FaultException e) { throw new COMException(e.Message); }
-            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
+            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + "  " + ex.Message); }
         }
 
@@ -358,8 +358,8 @@ namespace KCoConenBD
                 return r;
             }
             catch (FaultException e) { throw new COMException(e.Message); }
-            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
+            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + "  " + ex.Message); }
         }
 
@@ -371,8 +371,8 @@ namespace KCoConenBD
                 com.AsignaEmpresa(pObj);
             }
             catch (FaultException e) { throw new COMException(e.Message); }
-            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
-            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + Message); }
+            catch (CommunicationException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
+            catch (TimeoutException e) { throw new COMException(e.GetType().FullName + "  " + InactivityMessage); }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + "  " + ex.Message); }
         }
 
