@@ -290,16 +290,16 @@ namespace KCoConenBD
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] pa;
+            object[] pObjIN;
             if (pDataIN is System.DBNull)//Validar que se le pase datain
-                pa = new object[1] { "" };
+                pObjIN = new object[1] { "" };
             else
-                pa = (object[])pDataIN;
+                pObjIN = (object[])pDataIN;
             try
             {
-                object[] pb;
-                int r = com.Generic(pa, out pb);
-                pDataOUT = pb;
+                object[] pObjOut;
+                int r = com.Generic(pObjIN, out pObjOut);
+                pDataOUT = pObjOut;
                 return r;
             }
             catch (FaultException e) { throw new COMException(e.Message); }
