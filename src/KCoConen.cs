@@ -394,23 +394,17 @@ namespace KCoConenBD
             catch (FaultException e) { throw new COMException(e.Message); }
             catch (CommunicationException) {
                 InicializaServer();
-                object[] pObjIN1, pObjOut1;
-                int pIntRetu1;
-                // The input is cast again instead of reusing pObjIN, so the retry sends the same
-                // array the caller passed in.
-                pObjIN1 = (object[])pDataIN;
-                pIntRetu1 = com.EjecutarSQL(pObjIN1, out pObjOut1, out pStError);
-                pDataOUT = pObjOut1;
-                return pIntRetu1;
+                pObjIN = (object[])pDataIN;
+                pIntRetu = com.EjecutarSQL(pObjIN, out pObjOut, out pStError);
+                pDataOUT = pObjOut;
+                return pIntRetu;
             }
             catch (TimeoutException) {
                 InicializaServer();
-                object[] pObjIN1, pObjOut1;
-                int pIntRetu1;
-                pObjIN1 = (object[])pDataIN;
-                pIntRetu1 = com.EjecutarSQL(pObjIN1, out pObjOut1, out pStError);
-                pDataOUT = pObjOut1;
-                return pIntRetu1;
+                pObjIN = (object[])pDataIN;
+                pIntRetu = com.EjecutarSQL(pObjIN, out pObjOut, out pStError);
+                pDataOUT = pObjOut;
+                return pIntRetu;
             }
             catch (Exception ex) { throw new COMException(ex.GetType().FullName + "  " + ex.Message); }
         }
